@@ -26,6 +26,17 @@ namespace SdkDemo08
         byte[] word_position = new byte[8];
 
         byte[][] id = new byte[3][];//camera ID ,max 3 camera connection
+        public static IntPtr camhandle;//camera handle
+        uint ret;//SDK return code, 0 is success
+        byte board_tp;//board type, register 204
+        byte sid;//flash SID, register 206
+        int t35_flash_mode = 0;//T35 flash chip select
+        long EndAddressPage0;
+        long EndAddressPage1;
+        uint upaddress;//flash address of the image being upgraded
+        ushort year, month, day, subversion1, subversion2;
+        ushort fpga_temp;
+        bool isuserupdata;
       
 
 
