@@ -23,6 +23,8 @@ namespace ASCOM.QHYCCD
         public readonly byte[] OnChipFlash = Erased(0x20000 * 4);
         public readonly Dictionary<ushort, byte> Cmos = new Dictionary<ushort, byte>();
         public readonly List<byte[]> Packets = new List<byte[]>();
+        /// <summary>Every register write as {bank, register, value}, in order.</summary>
+        public readonly List<int[]> Writes = new List<int[]>();
 
         public SimulatedCamera(string file)
         {
@@ -118,8 +120,12 @@ namespace ASCOM.QHYCCD
             if (camera == null) return 1;
             switch (request)
             {
-                case 0xB9: camera.Registers[0][index] = (byte)value; return 0;
-                case 0xBD: camera.Registers[1][index] = (byte)value; return 0;
+                case 0xB9:
+                case 0xBD:
+                    int bank = request == 0xB9 ? 0 : 1;
+                    camera.Registers[bank][index] = (byte)value;
+                    camera.Writes.Add(new[] { bank, index, value & 0xFF });
+                    return 0;
                 case 0xB8: camera.Cmos[index] = data[0]; return 0;
                 case 0xD1: camera.Packets.Add(data.Take((int)length).ToArray()); return 0;
                 case 0xE0: Array.Copy(data, 0, camera.Flash, index * 65536 + value, length); return 0;

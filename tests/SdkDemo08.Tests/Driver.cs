@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using System.Reflection;
 using System.Threading;
 using System.Windows.Forms;
@@ -79,6 +80,45 @@ namespace SdkDemo08.Tests
         public SimulatedCamera Camera => libqhyccd.Camera(Form1.camhandle);
 
         public byte Register(int bank, int register) => Camera.Registers[bank][register];
+
+        /// <summary>The values written to one register, in order.</summary>
+        public int[] Written(int bank, int register) =>
+            Camera.Writes.Where(w => w[0] == bank && w[1] == register).Select(w => w[2]).ToArray();
+
+        /// <summary>The addresses set in registers 129-132, high byte first, in order.</summary>
+        public uint[] Addresses()
+        {
+            var bytes = Camera.Writes.Where(w => w[0] == 0 && w[1] >= 129 && w[1] <= 132).Select(w => (uint)w[2]).ToArray();
+            return Enumerable.Range(0, bytes.Length / 4).Select(i => bytes[4 * i] << 24 | bytes[4 * i + 1] << 16 | bytes[4 * i + 2] << 8 | bytes[4 * i + 3]).ToArray();
+        }
+
+        public static byte[] Pattern(int length)
+        {
+            var bytes = new byte[length];
+            for (int i = 0; i < length; i++) bytes[i] = (byte)(i * 7 + i / 251);
+            return bytes;
+        }
+
+        public static byte Reverse(byte b)
+        {
+            int r = 0;
+            for (int i = 0; i < 8; i++) r = r << 1 | (b >> i & 1);
+            return (byte)r;
+        }
+
+        /// <summary>A .map file whose bytes 126-133 hold the image's last address in hex.</summary>
+        public static string Map(uint last)
+        {
+            var text = new string(' ', 126) + last.ToString("X8") + "\n";
+            return TempFile(".map", System.Text.Encoding.ASCII.GetBytes(text));
+        }
+
+        public static byte[] Slice(byte[] bytes, long start, int length)
+        {
+            var slice = new byte[length];
+            Array.Copy(bytes, start, slice, 0, length);
+            return slice;
+        }
 
         /// <summary>Raises the control's Click event, as a mouse click does.</summary>
         public void Click(string control)
