@@ -370,7 +370,7 @@ public partial class Form1 : Form
                 writeEPCS_VendE0(startaddr, xdata);
                 startaddr += 64;
                 button72.Text = i.ToString();
-                progressBar1.Value = i;
+                progressBar1.Value = i * 100 / 4096;
                 Application.DoEvents();
             }
 
@@ -450,7 +450,7 @@ public partial class Form1 : Form
                 readEPCS_VendE1(startaddr, xdata);
                 Array.Copy(xdata, 0, readdata, startaddr, 64);
                 startaddr += 64;
-                progressBar1.Value = i;
+                progressBar1.Value = i * 100 / 4096;
                 Application.DoEvents();
             }
 

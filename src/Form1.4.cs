@@ -850,6 +850,8 @@ namespace SdkDemo08
                     progressBar1.Value = (int)sectorStartAddress;
                     System.Windows.Forms.Application.DoEvents();    //处理消息
                 }
+                progressBar1.Minimum = 0;
+                progressBar1.Maximum = 100;
 
                 //generate file
                 BinaryWriter sw = new BinaryWriter(new FileStream(filename, System.IO.FileMode.Create));
@@ -899,6 +901,8 @@ namespace SdkDemo08
                     progressBar1.Value = (int)sectorStartAddress;
                     System.Windows.Forms.Application.DoEvents();    //处理消息
                 }
+                progressBar1.Minimum = 0;
+                progressBar1.Maximum = 100;
 
                 //generate file
                 BinaryWriter sw = new BinaryWriter(new FileStream(filename, System.IO.FileMode.Create));

@@ -74,6 +74,8 @@ namespace SdkDemo08
                     // and log repaint between chunk writes.
                     Application.DoEvents();
                 }
+                progressBar1.Minimum = 0;
+                progressBar1.Maximum = 100;
                 //更新MAX10后，
                 OCFCommand(0, 0, 1, 1, 1, 1, 1);//LOCK
             }
@@ -129,6 +131,8 @@ namespace SdkDemo08
                     progressBar1.Value = (int)k;
                     Application.DoEvents();
                 }
+                progressBar1.Minimum = 0;
+                progressBar1.Maximum = 100;
                 OCFCommand(0, 0, 1, 1, 1, 1, 1);//LOCK
             }
         }
@@ -263,6 +267,8 @@ namespace SdkDemo08
                     progressBar1.Value = (int)k;
                     Application.DoEvents();
                 }
+                progressBar1.Minimum = 0;
+                progressBar1.Maximum = 100;
                 label1.Text = "100%";
                 richTextBox1.AppendText(System.Environment.NewLine);
                 richTextBox1.AppendText("Finished firware write");
