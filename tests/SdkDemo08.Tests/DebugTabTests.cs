@@ -75,7 +75,7 @@ namespace SdkDemo08.Tests
                 d.Get<TextBox>("textBoxFlashSectorErase").Text = "00030000";
                 d.Click("button68");
                 Assert.Equal(new[] { 1, 0 }, d.Written(0, 116));
-                Assert.Equal(new uint[] { 0x00012345, 0x00023456, 0x00030000 }, Addresses(d, 105));
+                Assert.Equal(new uint[] { 0x00012345, 0x00023456, 0x00030000 }, d.Addresses(105, 108));
             });
         }
 
@@ -95,7 +95,7 @@ namespace SdkDemo08.Tests
                 d.Click("button68");
                 Assert.Equal(new[] { 1, 0 }, d.Written(0, 116));
                 Assert.Empty(d.Written(0, 105));
-                Assert.Equal(new uint[] { 0x012345, 0x023456, 0x030000 }, Addresses(d, 106));
+                Assert.Equal(new uint[] { 0x012345, 0x023456, 0x030000 }, d.Addresses(106, 108));
             });
         }
 
@@ -328,14 +328,6 @@ namespace SdkDemo08.Tests
                 d.Click("button70");
                 Assert.Equal(99, d.Get<ProgressBar>("progressBar1").Value);
             });
-        }
-
-        static uint[] Addresses(Driver d, int first)
-        {
-            var registers = Enumerable.Range(first, 109 - first).ToArray();
-            var bytes = d.Camera.Writes.Where(w => w[0] == 0 && registers.Contains(w[1])).Select(w => (uint)w[2]).ToArray();
-            return Enumerable.Range(0, bytes.Length / registers.Length)
-                .Select(i => registers.Select((r, k) => bytes[i * registers.Length + k]).Aggregate(0u, (a, b) => a << 8 | b)).ToArray();
         }
     }
 }

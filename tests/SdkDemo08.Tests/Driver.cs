@@ -85,11 +85,12 @@ namespace SdkDemo08.Tests
         public int[] Written(int bank, int register) =>
             Camera.Writes.Where(w => w[0] == bank && w[1] == register).Select(w => w[2]).ToArray();
 
-        /// <summary>The addresses set in registers 129-132, high byte first, in order.</summary>
-        public uint[] Addresses()
+        /// <summary>The addresses set in bank-0 registers first..last, high byte first, in order.</summary>
+        public uint[] Addresses(int first, int last)
         {
-            var bytes = Camera.Writes.Where(w => w[0] == 0 && w[1] >= 129 && w[1] <= 132).Select(w => (uint)w[2]).ToArray();
-            return Enumerable.Range(0, bytes.Length / 4).Select(i => bytes[4 * i] << 24 | bytes[4 * i + 1] << 16 | bytes[4 * i + 2] << 8 | bytes[4 * i + 3]).ToArray();
+            int width = last - first + 1;
+            var bytes = Camera.Writes.Where(w => w[0] == 0 && w[1] >= first && w[1] <= last).Select(w => (uint)w[2]).ToArray();
+            return Enumerable.Range(0, bytes.Length / width).Select(i => bytes.Skip(i * width).Take(width).Aggregate(0u, (a, b) => a << 8 | b)).ToArray();
         }
 
         public static byte[] Pattern(int length)

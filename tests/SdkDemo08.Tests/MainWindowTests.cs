@@ -207,10 +207,10 @@ namespace SdkDemo08.Tests
             {
                 d.Connect(0);
                 d.Click("button21");
-                Assert.Contains(0x2000000u, d.Addresses());
+                Assert.Contains(0x2000000u, d.Addresses(129, 132));
                 Assert.Contains("Transmission board data : 22-9-5", d.Log);
                 d.Click("button20");
-                Assert.Contains(0x20u, d.Addresses());
+                Assert.Contains(0x20u, d.Addresses(129, 132));
                 Assert.Equal(new[] { 1, 0, 1, 0 }, d.Written(0, 136));
             });
         }

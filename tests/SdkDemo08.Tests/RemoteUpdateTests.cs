@@ -15,7 +15,7 @@ namespace SdkDemo08.Tests
                 Assert.Equal(new[] { 1, 0 }, d.Written(0, 137));
                 foreach (var button in new[] { "button56", "button57", "button62", "button58" })
                     d.Click(button);
-                Assert.Equal(new uint[] { 1, 0x2000000, 0x20, 0 }, d.Addresses());
+                Assert.Equal(new uint[] { 1, 0x2000000, 0x20, 0 }, d.Addresses(129, 132));
                 Assert.Equal(new[] { 5, 4, 4, 3 }, d.Written(0, 133));
                 Assert.Equal(new[] { 1, 0, 1, 0, 1, 0, 1, 0 }, d.Written(0, 139));
                 d.Click("button59");
