@@ -156,8 +156,8 @@ namespace SdkDemo08
 		xdata[11] = MSB(dgainB);
 		xdata[12] = LSB(dgainB);
 		
-		xdata[1] = LSB(againR);
-		xdata[3] = LSB(dgainR);
+		xdata[1] = MSB(againR);
+		xdata[3] = MSB(dgainR);
         ASCOM.QHYCCD.libqhyccd.C_QHYCCDVendRequestWrite(camhandle, 0xd1, value, index, 16, xdata);
 	}	
 	private void LowLevelA5(byte usbtraffic)

@@ -164,8 +164,8 @@ public partial class Form1 : Form
         AsmiReadSID(1);
         AsmiReadSID(0);
         var SID = readFPGA(0xCE);
-        // Only SIDs 0x12, 0x13 and 0x20 go on. The jump methods choose their flash address from
-        // the field sid, not from this local SID.
+        // Only SIDs 0x12, 0x13 and 0x20 go on. The image address below and the jump methods
+        // choose their flash address from the field sid, not from this local SID.
         if (SID == 0x12 || SID == 0x13 || SID == 0x20)
             richTextBox1.AppendText("This camera support the remote FPGA Upgrade function. SID is 0x" +
                                     SID.ToString("X"));
@@ -230,6 +230,7 @@ public partial class Form1 : Form
             // 1 = 4 sectors (262144 bytes). A file of exact multiple size still gets one extra
             // sector erased.
             var sectornum = EndAddressPage0 / 65536 + 1;
+            var userimageaddr = sid == 0x12 ? 0x40000u : 0x2000000u;
             var dtnow = DateTime.Now;
             richTextBox1.AppendText(Environment.NewLine);
             richTextBox1.AppendText((DateTime.Now - dtnow).ToString());
@@ -238,9 +239,9 @@ public partial class Form1 : Form
             progressBar1.Value = 0;
             for (uint k = 0; k < sectornum; k++)
             {
-                // Sectors are counted from 0x2000000, the same base the writes below use and the
-                // one remoteUpdate_jumpUserImage jumps to when sid is not 0x12.
-                EraseEPCS((uint)(0x2000000 + k * 65536));
+                // Sectors are counted from userimageaddr, the same base the writes below use and
+                // the one remoteUpdate_jumpUserImage jumps to.
+                EraseEPCS((uint)(userimageaddr + k * 65536));
                 // EraseEPCS does not poll for completion, so this fixed pause is the only wait
                 // before the next sector is erased.
                 Thread.Sleep(800);
@@ -262,7 +263,7 @@ public partial class Form1 : Form
             for (var i = 0; i < EndAddressPage0 / 64 + 1; i++)
             {
                 Array.Copy(readdata, startaddr, xdata, 0, 64);
-                writeEPCS_VendE0(0x2000000 + startaddr, xdata);
+                writeEPCS_VendE0(userimageaddr + startaddr, xdata);
                 startaddr += 64;
                 // Progress is chunk index times 6400 over the byte length, which stays at or below
                 // 100. A zero-length file makes this division throw.
@@ -344,7 +345,7 @@ public partial class Form1 : Form
         if (openFileDialog1.ShowDialog() == DialogResult.OK)
         {
             var path = openFileDialog1.FileName;
-            var br = new BinaryReader(new FileStream(path, FileMode.Open));
+            using var br = new BinaryReader(new FileStream(path, FileMode.Open));
             // Reads exactly 256 KiB; a shorter file throws EndOfStreamException. These bytes are
             // written without bit reversal, unlike the .crpd path.
             for (var i = 0; i < 262144; i++) readdata[i] = br.ReadByte();
@@ -747,7 +748,7 @@ public partial class Form1 : Form
                         {
                             richTextBox1.AppendText(
                                 "The upgrade is failur. Please check if the BIN file is the right file");
-                            return;
+                            break;
                         }
 
                         continue;
@@ -776,7 +777,7 @@ public partial class Form1 : Form
                         {
                             richTextBox1.AppendText(
                                 "The upgrade is failur. Please check if the BIN file is the right file");
-                            return;
+                            break;
                         }
 
                         continue;

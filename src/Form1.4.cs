@@ -49,11 +49,11 @@ namespace SdkDemo08
             if (fDialog.ShowDialog() == DialogResult.OK)
             {
                 string filename = fDialog.FileName;
-                BinaryReader br = new BinaryReader(new FileStream(filename, FileMode.Open));
-                // The extension test is case-sensitive, so ".RPD" takes the raw-byte path. Both
+                using BinaryReader br = new BinaryReader(new FileStream(filename, FileMode.Open));
+                // The extension test ignores case, so ".RPD" is bit-reversed like ".rpd". Both
                 // paths read exactly 256 KiB. A shorter file makes ReadByte throw
                 // EndOfStreamException before anything is unlocked or erased.
-                if (System.IO.Path.GetExtension(filename) == ".rpd")
+                if (System.IO.Path.GetExtension(filename).ToLowerInvariant() == ".rpd")
                 {
                     for (int n = 0; n < 256 * 1024; n++)
                     {
@@ -266,7 +266,7 @@ namespace SdkDemo08
             if (fDialog.ShowDialog() == DialogResult.OK)
             {
                 string filename = fDialog.FileName;
-                BinaryReader br = new BinaryReader(new FileStream(filename, FileMode.Open));
+                using BinaryReader br = new BinaryReader(new FileStream(filename, FileMode.Open));
                 // Exactly 32 MiB is read and anything beyond is ignored. A shorter file makes
                 // ReadByte throw EndOfStreamException before the board is unlocked or erased.
                 for (int n = 0; n < 256 * 1024 * 128; n++)

@@ -29,8 +29,7 @@ namespace SdkDemo08
                 string m_strfilename = openFileDialog1.FileName;
 
                 // 下面这些代码负责读文件，写入Flash的操作
-                BinaryReader inPutFile;
-                inPutFile = new BinaryReader(new FileStream(m_strfilename, FileMode.Open));
+                using BinaryReader inPutFile = new BinaryReader(new FileStream(m_strfilename, FileMode.Open));
                 // ReadByte throws EndOfStreamException if the file is shorter than 143360 bytes.
                 // Anything past that length is ignored.
                 for (int i = 0; i < 143360; i++)
@@ -100,8 +99,7 @@ namespace SdkDemo08
             {
                 string m_strfilename = openFileDialog1.FileName;
                 //下面这些代码负责读文件，写入Flash的操作
-                BinaryReader inPutFile;
-                inPutFile = new BinaryReader(new FileStream(m_strfilename, FileMode.Open));
+                using BinaryReader inPutFile = new BinaryReader(new FileStream(m_strfilename, FileMode.Open));
                 for (int i = 0; i < 143360; i++)
                 {
                     datain[i] = inPutFile.ReadByte();
@@ -206,11 +204,10 @@ namespace SdkDemo08
             {
                 string m_strfilename = openFileDialog1.FileName;
                 //下面这些代码负责读文件，写入Flash的操作
-                BinaryReader inPutFile;
-                inPutFile = new BinaryReader(new FileStream(m_strfilename, FileMode.Open));
-                // The comparison is case-sensitive, so ".RPD" takes the raw branch. Only an exact
-                // ".rpd" passes each byte through HToLConvert; other files are copied unchanged.
-                if (Path.GetExtension(m_strfilename) == ".rpd")
+                using BinaryReader inPutFile = new BinaryReader(new FileStream(m_strfilename, FileMode.Open));
+                // The comparison ignores case, so ".rpd" and ".RPD" pass each byte through
+                // HToLConvert; other files are copied unchanged.
+                if (Path.GetExtension(m_strfilename).ToLowerInvariant() == ".rpd")
                 {
                     for (int i = 0; i < 143360; i++)
                     {
@@ -398,8 +395,7 @@ namespace SdkDemo08
             if (openFileDialog1.ShowDialog() == System.Windows.Forms.DialogResult.OK)
             {
                 filename = openFileDialog1.FileName;
-                BinaryReader indata;
-                indata = new BinaryReader(new FileStream(filename, FileMode.Open));
+                using BinaryReader indata = new BinaryReader(new FileStream(filename, FileMode.Open));
                 // The first 32 file bytes are read and discarded, so file byte 32 lands in
                 // datain[0]. A file shorter than EndAddressPage0 + 32 bytes throws.
                 for (i = 0; i < this.EndAddressPage0 + 32; i++)
@@ -409,6 +405,7 @@ namespace SdkDemo08
                 }
                 indata.Close();
             }
+            else return;
 
             SaveFileDialog saveFileDialog1 = new SaveFileDialog();
             saveFileDialog1.Filter = "FPGA用户映像|*.crpd";
@@ -420,7 +417,7 @@ namespace SdkDemo08
                 progressBar1.Value = 0;
                 BinaryWriter outdata;
                 outdata = new BinaryWriter(new FileStream(filename, FileMode.Create));
-                for (i = 0; i < (this.EndAddressPage0 - 32); i++)
+                for (i = 0; i < this.EndAddressPage0; i++)
                 {
                     outdata.Write(datain[i]);
                 }
@@ -789,6 +786,7 @@ namespace SdkDemo08
             this.board_tp = this.readFPGA(204);
             if (this.board_tp == 4)
             {
+                this.sid = this.readFPGA(206);
                 richTextBox1.AppendText("This camera support the remote upgrade function. SID is 0x" + sid.ToString("X") + ". board type is 0x" + this.board_tp.ToString("X") + "." + Environment.NewLine);
             }
             else

@@ -182,6 +182,20 @@ namespace SdkDemo08.Tests
         }
 
         [Fact]
+        public void J20_user_image_on_sid_0x12_is_written_where_the_jump_goes()
+        {
+            var image = Driver.Pattern(1000);
+            Driver.Run(Driver.Shipped, d =>
+            {
+                d.Connect(2);
+                d.Files.Enqueue(Driver.TempFile(".crpd", image));
+                d.Click("button71");
+                Assert.Contains(0x40000u, d.Addresses(129, 132));
+                Assert.Equal(image.Select(Driver.Reverse), Driver.Slice(d.Camera.Flash, 0x40000, 1000));
+            });
+        }
+
+        [Fact]
         public void J20_write_user_image_refuses_an_unknown_sid()
         {
             Driver.Run(Driver.Cameras("T35", T35), d =>
@@ -206,7 +220,7 @@ namespace SdkDemo08.Tests
                 d.Files.Enqueue(crpd);
                 d.Click("button19");
             });
-            Assert.Equal(Driver.Slice(rpd, 32, 0x1000 - 32), File.ReadAllBytes(crpd));
+            Assert.Equal(Driver.Slice(rpd, 32, 0x1000), File.ReadAllBytes(crpd));
         }
 
         [Fact]
@@ -327,6 +341,11 @@ namespace SdkDemo08.Tests
                 d.Files.Enqueue(back);
                 d.Click("button70");
                 Assert.Equal(99, d.Get<ProgressBar>("progressBar1").Value);
+                d.Files.Enqueue(Driver.TempFile(".BJN"));
+                d.Click("button201");
+                d.Files.Enqueue(Driver.TempFile(".bin", Driver.Pattern(256 * 1024)));
+                d.Click("button1");
+                Assert.Contains("now the camera works in the user image mode", d.Log);
             });
         }
     }

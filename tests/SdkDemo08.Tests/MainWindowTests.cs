@@ -185,6 +185,10 @@ namespace SdkDemo08.Tests
                 Assert.EndsWith("22-3-18-132\nplease compare if the date in filename the same with the date read from hardware. if they are same it shows the upgrade successed", d.Log);
                 Assert.Equal(image.Select(Driver.Reverse).ToArray(), Driver.Slice(d.Camera.OnChipFlash, 8192 * 4, image.Length));
                 Assert.Equal(0xFF, d.Camera.OnChipFlash[44032 * 4]);
+                var upper = Driver.Pattern(143360).Reverse().ToArray();
+                d.Files.Enqueue(Driver.TempFile(".RPD", upper));
+                d.Click("button300");
+                Assert.Equal(upper.Select(Driver.Reverse).ToArray(), Driver.Slice(d.Camera.OnChipFlash, 8192 * 4, upper.Length));
             });
         }
 
