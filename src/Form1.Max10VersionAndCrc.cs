@@ -157,7 +157,7 @@ namespace SdkDemo08
             richTextBox1.AppendText(System.Environment.NewLine);
             // Register 1 reading 0x3fffffff is taken as the sign that the module exists. Any other
             // value returns before a file is chosen or flash is touched.
-            if (this.readOCF_regsiterValue(1) == 0x3fffffff)
+            if (this.readOCF_registerValue(1) == 0x3fffffff)
             {
                 richTextBox1.AppendText("Found MAX10 remote update module. This camera can be upgraded");
                 richTextBox1.AppendText(System.Environment.NewLine);
@@ -178,13 +178,13 @@ namespace SdkDemo08
             System.Threading.Thread.Sleep(1000);//等待平稳
 
 
-            // These locals shadow the year, month and day fields, so the values stored by
-            // RdFpgaVersion stay as they were.
+            // These locals shadow the year, month, day and subversion1 fields, so the values
+            // stored by RdFpgaVersion stay as they were.
             ushort year = this.readFPGA2(200);
             ushort month = this.readFPGA2(201);
             ushort day = this.readFPGA2(202);
-            ushort subvsion1 = this.readFPGA2(203);
-            richTextBox1.AppendText("The current user firmware version in this camera:   " + year.ToString() + "-" + month.ToString() + "-" + day.ToString() + "-" + subvsion1.ToString());
+            ushort subversion1 = this.readFPGA2(203);
+            richTextBox1.AppendText("The current user firmware version in this camera:   " + year.ToString() + "-" + month.ToString() + "-" + day.ToString() + "-" + subversion1.ToString());
             richTextBox1.AppendText(System.Environment.NewLine);
             richTextBox1.AppendText("Now please select the MAX10 firmware files *.rpd (or xxxxxx_cfm1_auto.rpd) from disk ");
             richTextBox1.AppendText(System.Environment.NewLine);
@@ -290,7 +290,7 @@ namespace SdkDemo08
                 year = this.readFPGA2(200);
                 month = this.readFPGA2(201);
                 day = this.readFPGA2(202);
-                subvsion1 = this.readFPGA2(203);
+                subversion1 = this.readFPGA2(203);
                 richTextBox1.AppendText("The firmware filename is");
                 richTextBox1.AppendText(System.Environment.NewLine);
                 richTextBox1.AppendText(m_strfilename);
@@ -299,7 +299,7 @@ namespace SdkDemo08
                 System.Threading.Thread.Sleep(1000);//等待平稳
                 richTextBox1.AppendText("The firmware version read from hardware is");
                 richTextBox1.AppendText(System.Environment.NewLine);
-                richTextBox1.AppendText(year.ToString() + "-" + month.ToString() + "-" + day.ToString() + "-" + subvsion1.ToString());
+                richTextBox1.AppendText(year.ToString() + "-" + month.ToString() + "-" + day.ToString() + "-" + subversion1.ToString());
                 richTextBox1.AppendText(System.Environment.NewLine);
                 Application.DoEvents();
                 System.Threading.Thread.Sleep(1000);//等待平稳
@@ -348,8 +348,8 @@ namespace SdkDemo08
             ushort year = this.readFPGA2(200);
             ushort month = this.readFPGA2(201);
             ushort day = this.readFPGA2(202);
-            ushort subvsion1 = this.readFPGA2(203);
-            button17.Text = year.ToString() + "-" + month.ToString() + "-" + day.ToString() + "-" + subvsion1.ToString();
+            ushort subversion1 = this.readFPGA2(203);
+            button17.Text = year.ToString() + "-" + month.ToString() + "-" + day.ToString() + "-" + subversion1.ToString();
         }
 
         /// <summary>

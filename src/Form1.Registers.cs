@@ -461,7 +461,7 @@ namespace SdkDemo08
 	/// Only one byte is written; a value above 255 loses its high byte. The same applies to
 	/// setDigitalGain and setOffset.
 	/// </summary>
-	private void setOpitcBlackSizeV(ushort i)
+	private void setOpticBlackSizeV(ushort i)
 	{
 		writeCMOS(0x312f,LSB(i));
 	}

@@ -483,7 +483,7 @@ namespace SdkDemo08
             writeOCF_register(0);
         }
 
-        private UInt32 readOCF_regsiterValue(UInt16 address)
+        private UInt32 readOCF_registerValue(UInt16 address)
         {
             // The address is set before the read control is pulsed 1 then 0. Every OCF and
             // dual-config access in this file uses this order.
@@ -501,7 +501,7 @@ namespace SdkDemo08
 
         private void button3_Click(object sender, EventArgs e)
         {
-            UInt32 result = readOCF_regsiterValue(Convert.ToUInt16(textBoxOCFControlReadAddress.Text, 16));
+            UInt32 result = readOCF_registerValue(Convert.ToUInt16(textBoxOCFControlReadAddress.Text, 16));
             textBoxOCFControlReadData.Text = result.ToString("X");
         }
 
@@ -610,7 +610,7 @@ namespace SdkDemo08
 
         private void button11_Click_2(object sender, EventArgs e)
         {
-            UInt32 result = readOCF_regsiterValue(0);
+            UInt32 result = readOCF_registerValue(0);
             String tempLabel = "";
             // Bits 0–1 give the state: 0 idle, 1 erase, 2 write, 3 read. Bits 2, 3 and 4 are the
             // read, write and erase success flags, each 0 on failure.
