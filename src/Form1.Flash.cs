@@ -13,7 +13,7 @@ public partial class Form1 : Form
         // high 0x0200 and low 0x0040.
         var addresshigh = (ushort)(shiftAddress / 65536);
         var addresslow = (ushort)(shiftAddress & 65535u);
-        ASCOM.QHYCCD.libqhyccd.C_QHYCCDVendRequestWrite(Form1.camhandle, 226, addresslow,addresshigh, 64, xdata);
+        ASCOM.QHYCCD.libqhyccd.C_QHYCCDVendRequestWrite(camhandle, 0xE2, addresslow,addresshigh, 64, xdata);
     }
 
     private void button67_Click(object? sender, EventArgs e)
@@ -23,11 +23,10 @@ public partial class Form1 : Form
         SetFlashdataNum(63);
         var address = Convert.ToUInt32(textBoxFlashWriteSingleByteAddress.Text, 16);
         var value = Convert.ToByte(textBoxFlashWriteSingleByteValue.Text, 16);
-        var dtnow = new DateTime();
         var xdata = new byte[64];
         // The byte cast wraps around; e.g. value 0xF0 gives 0xF0 to 0xFF and then 0x00 to 0x2F.
         for (var i = 0; i < 64; i++) xdata[i] = (byte)(value + i);
-        dtnow = DateTime.Now;
+        var dtnow = DateTime.Now;
         label58.Text = dtnow.ToString("T");
         // T35 flash is written one byte per call, while the EPCS path sends all 64 bytes in one
         // vendor request. The labels around this step time the write.
@@ -241,7 +240,7 @@ public partial class Form1 : Form
             {
                 // Sectors are counted from userimageaddr, the same base the writes below use and
                 // the one remoteUpdate_jumpUserImage jumps to.
-                EraseEPCS((uint)(userimageaddr + k * 65536));
+                EraseEPCS(userimageaddr + k * 65536);
                 // EraseEPCS does not poll for completion, so this fixed pause is the only wait
                 // before the next sector is erased.
                 Thread.Sleep(800);
@@ -567,7 +566,7 @@ public partial class Form1 : Form
         if (openFileDialog1.ShowDialog() == DialogResult.OK)
         {
             string path = openFileDialog1.FileName;
-            richTextBox1.AppendText(path.ToString());
+            richTextBox1.AppendText(path);
 
             byte[] mapFile = System.IO.File.ReadAllBytes(path);
 
@@ -610,7 +609,7 @@ public partial class Form1 : Form
         richTextBox1.AppendText("T35 board will be updating...." + Environment.NewLine);
         //启动开始
         writeFPGA(0x59, 0x0000);
-        Tflag = (byte)readFPGA(0xce);
+        Tflag = readFPGA(0xce);
 
         // Bit 1 of register 0xCE set means remote upgrade is refused. Bit 0 of the same register
         // is polled below as the erase busy flag.

@@ -57,9 +57,9 @@ namespace SdkDemo08
                 // - BeginPage1) * 4. The last chunk starts at 79856 and ends exactly at EndPage1.
                 for (uint k = BeginPage1; k < EndPage1 + 1; k += 16)
                 {
-                    Array.Copy(datain, (long)len, data, 0, 64);
+                    Array.Copy(datain, len, data, 0, 64);
                     writeOnChipFlash_VendE2(k, data);//写使用FLASH 512bit
-                    len = len + (uint)64;
+                    len += 64;
                     richTextBox1.AppendText(Environment.NewLine);
                     richTextBox1.AppendText("sectorStartAddress:" + k.ToString("X"));
                     richTextBox1.AppendText(Environment.NewLine);
@@ -123,9 +123,9 @@ namespace SdkDemo08
                 progressBar1.Value = progressBar1.Minimum;
                 for (uint k = BeginPage1; k < EndPage1 + 1; k += 16)
                 {
-                    Array.Copy(datain, (long)len, data, 0, 64);
+                    Array.Copy(datain, len, data, 0, 64);
                     writeOnChipFlash_VendE2(k, data);//写使用FLASH
-                    len = len + (uint)64;
+                    len += 64;
                     progressBar1.Value = (int)k;
                     Application.DoEvents();
                 }
@@ -254,9 +254,9 @@ namespace SdkDemo08
                 progressBar1.Value = progressBar1.Minimum;
                 for (uint k = BeginPage1; k < EndPage1 + 1; k += 16)
                 {
-                    Array.Copy(datain, (long)len, data, 0, 64);
+                    Array.Copy(datain, len, data, 0, 64);
                     writeOnChipFlash_VendE2(k, data);//写使用FLASH
-                    len = len + (uint)64;
+                    len += 64;
                     // This uses integer math. The last chunk starts at k = 44016, giving 35824 *
                     // 100 / 35839 = 99, so 100% is set after the loop. The product stays below 3.6
                     // million, well within uint.
@@ -359,8 +359,7 @@ namespace SdkDemo08
         private void button18_Click_1(object sender, EventArgs e)
         {
             byte[] data = new byte[64];
-            DateTime currentTime = new DateTime();
-            currentTime = DateTime.Now;
+            DateTime currentTime = DateTime.Now;
             label58.Text = currentTime.ToString("T");
             uint endpage = 512;
             uint page = endpage * 65536;
@@ -368,7 +367,7 @@ namespace SdkDemo08
             this.EraseEPCS(page);
             System.Threading.Thread.Sleep(100);//等待平稳
             for (int i = 0; i < 64; i++) data[i] = (byte)(63 - i);
-            { while (page < endpage * 65536 + 65535) { data[0] = this.MSB3(page); data[1] = this.MSB2(page); data[2] = this.MSB1(page); data[3] = this.MSB0(page); data[4] = (byte)0; data[5] =(byte) 0; this.writeEPCS_VendE0(page, data); page += 64; } }
+            { while (page < endpage * 65536 + 65535) { data[0] = this.MSB3(page); data[1] = this.MSB2(page); data[2] = this.MSB1(page); data[3] = this.MSB0(page); data[4] = 0; data[5] = 0; this.writeEPCS_VendE0(page, data); page += 64; } }
             currentTime = DateTime.Now;
             label59.Text = currentTime.ToString("T");
         }
@@ -469,7 +468,7 @@ namespace SdkDemo08
             byte i;
             uint temp = 0;
             for (i = 0; i < 32; i++)
-                temp |= (uint)(((data >> i) & 1) << (31 - i));
+                temp |= ((data >> i) & 1) << (31 - i);
             return temp;
         }
 
@@ -598,7 +597,7 @@ namespace SdkDemo08
                 for (byte j = 0; j < 8; j++)
                 {
                     if ((crc_value & 0x01) == 1)
-                        crc_value = (uint)((crc_value >> 1) ^ 0xEDB88320);
+                        crc_value = (crc_value >> 1) ^ 0xEDB88320;
                     else
                     {
                         crc_value >>= 1;
@@ -779,7 +778,7 @@ namespace SdkDemo08
             ASCOM.QHYCCD.libqhyccd.SetQHYCCDStreamMode(camhandle, 0);//single frame mode
             string connectedcamid = System.Text.Encoding.ASCII.GetString(id[comboBox2.SelectedIndex]);
             this.Connection.Text = connectedcamid;
-            System.Windows.Forms.DialogResult dialogresult = MessageBox.Show("connect success");
+            MessageBox.Show("connect success");
             isConnect = 1;
             // board_tp is refreshed on every connect and drives the T35 branches in the other
             // handlers.

@@ -666,7 +666,7 @@ namespace SdkDemo08
             Connection.Text = "scan";//button function scan camera
             if (ret == 0)//success
             {
-                DialogResult result0 = MessageBox.Show("success");
+                MessageBox.Show("success");
             }
             richTextBox1.Clear();
             
@@ -674,7 +674,7 @@ namespace SdkDemo08
         }
         else
         {
-            DialogResult result = MessageBox.Show("no camera connection");
+            MessageBox.Show("no camera connection");
         }
     }
 
@@ -705,10 +705,10 @@ namespace SdkDemo08
                 // The 100-byte buffer is decoded whole, so the string keeps any trailing NUL
                 // characters that follow the ID.
                 tmp = Encoding.ASCII.GetString(id[i]);
-                comboBox2.Items.Add(tmp.ToString());
+                comboBox2.Items.Add(tmp);
             }
          }
-        DialogResult result = MessageBox.Show("SCAN DONE");
+        MessageBox.Show("SCAN DONE");
     }
 
     private void label5_Click(object sender, EventArgs e)
@@ -1196,8 +1196,7 @@ namespace SdkDemo08
         AsmiRen(1);
 	    AsmiRead(0);
         AsmiRen(0);
-	    byte i = readFPGA(205);
-	    return i;
+	    return readFPGA(205);
     }
 
     private void SetFlashdataNum(byte num)

@@ -65,7 +65,7 @@ namespace SdkDemo08
                 {
                     for (int n = 0; n < 256 * 1024; n++)
                     {
-                        bitstreamfromepc4[n] = (byte)br.ReadByte();
+                        bitstreamfromepc4[n] = br.ReadByte();
                     }
                 }
 
@@ -112,7 +112,7 @@ namespace SdkDemo08
                     // Block k is copied from offset 64k and written to upaddress + 64k.
                     Array.Copy(bitstreamfromepc4, addr_offset, wr_buffer, 0, 64);
                     writeEPCS_VendE0(upaddress + addr_offset, wr_buffer);
-                    addr_offset = (UInt32)(addr_offset + 64);
+                    addr_offset += 64;
                     label1.Text = (i * 100 / (256 * 1024 / 64)).ToString() + "%";
                     progressBar1.Value = (i * 100 / (256 * 1024 / 64));
                     System.Windows.Forms.Application.DoEvents();    //处理消息
@@ -331,7 +331,7 @@ namespace SdkDemo08
                 {
                     Array.Copy(bitstreamfromepc4, addr_offset, wr_buffer, 0, 64);
                     writeEPCS_VendE0(upaddress + addr_offset, wr_buffer);
-                    addr_offset = (UInt32)(addr_offset + 64);
+                    addr_offset += 64;
                     label1.Text = (i * 100 * 64 / EndAddressPage0).ToString() + "%";
                     progressBar1.Value = (int)(i * 100 * 64 / EndAddressPage0);
                     System.Windows.Forms.Application.DoEvents();    //处理消息
@@ -479,7 +479,7 @@ namespace SdkDemo08
             setOCF_data(Convert.ToUInt32(textBoxOCFControlWriteData.Text, 16))
                 ;
             // Address and data are set before the write control is pulsed 1 then 0.
-            writeOCF_register((UInt16)1);
+            writeOCF_register(1);
             writeOCF_register(0);
         }
 
@@ -489,7 +489,7 @@ namespace SdkDemo08
             // dual-config access in this file uses this order.
             setOCF_address_register(address);//读控制和状态寄存器
                                               //read
-            readOCF_register((UInt16)1);
+            readOCF_register(1);
             readOCF_register(0);
             // Four reads are combined high byte first, with 209 most significant and each read
             // filling one byte position. A value of 0x80 or more from 209 pushes the Int32 past
@@ -524,7 +524,7 @@ namespace SdkDemo08
             setOCF_burstCount(1);
             setOCF_address(address);
             setOCF_data(value);
-            writeOCF_data((UInt16)1);
+            writeOCF_data(1);
             writeOCF_data(0);
         }
 
@@ -536,16 +536,14 @@ namespace SdkDemo08
         private UInt32 readFlashSingleByte(UInt32 address)
         {
             setOCF_address(address);
-            readOCF_data((UInt16)1);
+            readOCF_data(1);
             readOCF_data(0);
 
             // Flash data comes from registers 205–208, while register values come from 209–212.
             // The combine is the same, high byte first.
             Int32 value = readFPGA2(205) * 0x1000000 + readFPGA2(206) * 0x10000 + readFPGA2(207) * 0x100 + readFPGA2(208);
 
-            UInt32 result = (UInt32)value;
-
-            return result;
+            return (UInt32)value;
         }
         private void button9_Click(object sender, EventArgs e)
         {
@@ -583,7 +581,7 @@ namespace SdkDemo08
             sectorEraseCommand = (0x0fu << 28) + sectorEraseCommand;
             setOCF_address_register(1);
             setOCF_data(sectorEraseCommand);
-            writeOCF_register((UInt16)1);
+            writeOCF_register(1);
             writeOCF_register(0);
         }
 
@@ -604,7 +602,7 @@ namespace SdkDemo08
             textBox1.Text = sectorEraseCommand.ToString("X");
             setOCF_address_register(1);
             setOCF_data(sectorEraseCommand);
-            writeOCF_register((UInt16)1);
+            writeOCF_register(1);
             writeOCF_register(0);
         }
 
@@ -746,7 +744,7 @@ namespace SdkDemo08
         {
             UInt16 dc_address = Convert.ToUInt16(textBoxDualConfigReadAddress.Text, 16);
             setDualConfigAddress(dc_address);
-            readDualConfig((UInt16)1);
+            readDualConfig(1);
             readDualConfig(0);
         }
 
@@ -754,7 +752,7 @@ namespace SdkDemo08
         {
             setDualConfigAddress(address);
             setDualConfigData(data);
-            writeDualConfig((UInt16)1);
+            writeDualConfig(1);
             writeDualConfig(0);
         }
 
@@ -838,7 +836,7 @@ namespace SdkDemo08
                 for (sectorStartAddress = app1_start; (sectorStartAddress < (app1_end + 1)); sectorStartAddress += 16)
                 {
                     readOnChipFlash_VendE3(sectorStartAddress, readBuffer);
-                    Array.Copy(readBuffer, (UInt32)0, file_read_buffer, (UInt32)file_read_offset, 64);
+                    Array.Copy(readBuffer, 0, file_read_buffer, file_read_offset, 64);
                     richTextBox1.AppendText(System.Environment.NewLine);
                     richTextBox1.AppendText("sectorStartAddress:" + sectorStartAddress.ToString("X"));
                     richTextBox1.AppendText(System.Environment.NewLine);
@@ -855,7 +853,7 @@ namespace SdkDemo08
 
                 //generate file
                 BinaryWriter sw = new BinaryWriter(new FileStream(filename, System.IO.FileMode.Create));
-                for (Int32 i = 0; i < (UInt32)file_read_len; i++)
+                for (Int32 i = 0; i < file_read_len; i++)
                 {
                     sw.Write(file_read_buffer[i]);
                 }
@@ -896,7 +894,7 @@ namespace SdkDemo08
                 for (sectorStartAddress = factory_start; (sectorStartAddress < (factory_end + 1)); sectorStartAddress += 16)
                 {
                     readOnChipFlash_VendE3(sectorStartAddress, readBuffer);
-                    Array.Copy(readBuffer, (UInt32)0, file_read_buffer, (UInt32)file_read_offset, 64);
+                    Array.Copy(readBuffer, 0, file_read_buffer, file_read_offset, 64);
                     file_read_offset += 64;
                     progressBar1.Value = (int)sectorStartAddress;
                     System.Windows.Forms.Application.DoEvents();    //处理消息
@@ -906,7 +904,7 @@ namespace SdkDemo08
 
                 //generate file
                 BinaryWriter sw = new BinaryWriter(new FileStream(filename, System.IO.FileMode.Create));
-                for (Int32 i = 0; i < (UInt32)file_read_len; i++)
+                for (Int32 i = 0; i < file_read_len; i++)
                 {
                     sw.Write(file_read_buffer[i]);
                 }
