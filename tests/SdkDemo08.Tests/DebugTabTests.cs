@@ -11,7 +11,7 @@ namespace SdkDemo08.Tests
         const string Epcs = "0 204 2\n0 205 0x5A\n0 206 0x20\n";
 
         [Fact]
-        public void J14_t35_flash_chip_select_picks_the_select_code_and_the_byte64_path()
+        public void t35_flash_chip_select_picks_the_select_code_and_the_byte64_path()
         {
             Driver.Run(Driver.Cameras("T35", T35), d =>
             {
@@ -29,7 +29,7 @@ namespace SdkDemo08.Tests
         }
 
         [Fact]
-        public void J15_asmi_reset_sets_and_releases_register_115()
+        public void asmi_reset_sets_and_releases_register_115()
         {
             Driver.Run(Driver.Shipped, d =>
             {
@@ -42,7 +42,7 @@ namespace SdkDemo08.Tests
         }
 
         [Fact]
-        public void J16_write_protect_locks_and_unlocks_the_flash()
+        public void write_protect_locks_and_unlocks_the_flash()
         {
             Driver.Run(Driver.Shipped, d =>
             {
@@ -57,7 +57,7 @@ namespace SdkDemo08.Tests
         }
 
         [Fact]
-        public void J17_single_byte_access_on_an_epcs_board()
+        public void single_byte_access_on_an_epcs_board()
         {
             Driver.Run(Driver.Cameras("EPCS", Epcs), d =>
             {
@@ -80,7 +80,7 @@ namespace SdkDemo08.Tests
         }
 
         [Fact]
-        public void J17_single_byte_access_on_a_t35_board_uses_24_bit_addresses()
+        public void single_byte_access_on_a_t35_board_uses_24_bit_addresses()
         {
             Driver.Run(Driver.Cameras("T35", T35), d =>
             {
@@ -100,7 +100,7 @@ namespace SdkDemo08.Tests
         }
 
         [Fact]
-        public void J18_byte64_writes_a_counting_block_that_read64_shows_bit_reversed()
+        public void byte64_writes_a_counting_block_that_read64_shows_bit_reversed()
         {
             Driver.Run(Driver.Cameras("EPCS", Epcs), d =>
             {
@@ -119,7 +119,7 @@ namespace SdkDemo08.Tests
         }
 
         [Fact]
-        public void J18_read64_on_a_t35_board_shows_each_byte_as_read()
+        public void read64_on_a_t35_board_shows_each_byte_as_read()
         {
             Driver.Run(Driver.Cameras("T35", T35), d =>
             {
@@ -130,7 +130,7 @@ namespace SdkDemo08.Tests
         }
 
         [Fact]
-        public void J19_sector_write_fills_64KiB_at_32MiB_with_an_address_pattern()
+        public void sector_write_fills_64KiB_at_32MiB_with_an_address_pattern()
         {
             Driver.Run(Driver.Shipped, d =>
             {
@@ -148,7 +148,7 @@ namespace SdkDemo08.Tests
         }
 
         [Fact]
-        public void J20_factory_image_written_from_a_bin_reads_back_the_same()
+        public void factory_image_written_from_a_bin_reads_back_the_same()
         {
             var image = Driver.Pattern(256 * 1024);
             var back = Driver.TempFile(".BIN");
@@ -164,7 +164,7 @@ namespace SdkDemo08.Tests
         }
 
         [Fact]
-        public void J20_user_image_from_a_crpd_is_written_bit_reversed_and_read_back_as_stored()
+        public void user_image_from_a_crpd_is_written_bit_reversed_and_read_back_as_stored()
         {
             var image = Driver.Pattern(1000);
             var back = Driver.TempFile(".BIN");
@@ -182,7 +182,7 @@ namespace SdkDemo08.Tests
         }
 
         [Fact]
-        public void J20_user_image_on_sid_0x12_is_written_where_the_jump_goes()
+        public void user_image_on_sid_0x12_is_written_where_the_jump_goes()
         {
             var image = Driver.Pattern(1000);
             Driver.Run(Driver.Shipped, d =>
@@ -196,7 +196,7 @@ namespace SdkDemo08.Tests
         }
 
         [Fact]
-        public void J20_write_user_image_refuses_an_unknown_sid()
+        public void write_user_image_refuses_an_unknown_sid()
         {
             Driver.Run(Driver.Cameras("T35", T35), d =>
             {
@@ -209,7 +209,7 @@ namespace SdkDemo08.Tests
         }
 
         [Fact]
-        public void J21_image_convert_drops_the_32_byte_header()
+        public void image_convert_drops_the_32_byte_header()
         {
             var rpd = Driver.Pattern(0x2000);
             var crpd = Driver.TempFile(".crpd");
@@ -224,7 +224,7 @@ namespace SdkDemo08.Tests
         }
 
         [Fact]
-        public void J22_dual_config_reads_writes_selects_and_reconfigures()
+        public void dual_config_reads_writes_selects_and_reconfigures()
         {
             Driver.Run(Driver.Shipped, d =>
             {
@@ -246,7 +246,7 @@ namespace SdkDemo08.Tests
         }
 
         [Fact]
-        public void J23_ocf_control_register_reset_burst_status_and_command()
+        public void ocf_control_register_reset_burst_status_and_command()
         {
             Driver.Run(Driver.Cameras("OCF", "1 209 0\n1 210 0\n1 211 0\n1 212 0x1D\n"), d =>
             {
@@ -273,7 +273,7 @@ namespace SdkDemo08.Tests
         }
 
         [Fact]
-        public void J24_ocf_words_write_and_read_single_and_1024()
+        public void ocf_words_write_and_read_single_and_1024()
         {
             Driver.Run(Driver.Cameras("OCF", "1 205 0x12\n1 206 0x34\n1 207 0x56\n1 208 0x78\n"), d =>
             {
@@ -298,7 +298,7 @@ namespace SdkDemo08.Tests
         }
 
         [Fact]
-        public void J25_ocf_64_byte_requests_write_and_read_back()
+        public void ocf_64_byte_requests_write_and_read_back()
         {
             Driver.Run(Driver.Shipped, d =>
             {
@@ -312,7 +312,7 @@ namespace SdkDemo08.Tests
         }
 
         [Fact]
-        public void J26_ocf_image_written_from_a_bjn_reads_back_the_same()
+        public void ocf_image_written_from_a_bjn_reads_back_the_same()
         {
             var image = Driver.Pattern(143360);
             var back = Driver.TempFile(".BJN");
@@ -329,7 +329,7 @@ namespace SdkDemo08.Tests
         }
 
         [Fact]
-        public void J26_after_an_ocf_image_the_other_jobs_still_show_their_progress()
+        public void after_an_ocf_image_the_other_jobs_still_show_their_progress()
         {
             var image = Driver.TempFile(".BJN", Driver.Pattern(143360));
             var back = Driver.TempFile(".BIN");

@@ -14,7 +14,7 @@ namespace SdkDemo08.Tests
         static readonly Lazy<string> ErisImage = new Lazy<string>(() => Driver.TempFile(".rpd", Driver.Pattern(32 * 1024 * 1024)));
 
         [Fact]
-        public void J5_read_version_logs_date_version_board_temperature_and_boot_mode()
+        public void read_version_logs_date_version_board_temperature_and_boot_mode()
         {
             Driver.Run(Driver.Shipped, d =>
             {
@@ -33,7 +33,7 @@ namespace SdkDemo08.Tests
         }
 
         [Fact]
-        public void J5_a_t35_on_its_factory_image_shows_no_temperature()
+        public void a_t35_on_its_factory_image_shows_no_temperature()
         {
             Driver.Run(Driver.Cameras("T35-F", T35Factory + "0 208 0xCA\n"), d =>
             {
@@ -45,7 +45,7 @@ namespace SdkDemo08.Tests
         }
 
         [Fact]
-        public void J6_read_max10_version_shows_bank1_registers_on_the_button()
+        public void read_max10_version_shows_bank1_registers_on_the_button()
         {
             Driver.Run(Driver.Shipped, d =>
             {
@@ -58,7 +58,7 @@ namespace SdkDemo08.Tests
         }
 
         [Fact]
-        public void J7_upgrade_user_on_a_t35_writes_the_bin_at_1MiB()
+        public void upgrade_user_on_a_t35_writes_the_bin_at_1MiB()
         {
             var image = Driver.Pattern(5000);
             Driver.Run(Driver.Shipped, d =>
@@ -73,7 +73,7 @@ namespace SdkDemo08.Tests
         }
 
         [Fact]
-        public void J7_upgrade_user_on_eris_writes_the_rpd_bit_reversed_without_its_header_at_32MiB()
+        public void upgrade_user_on_eris_writes_the_rpd_bit_reversed_without_its_header_at_32MiB()
         {
             Driver.Run(Driver.Shipped, d =>
             {
@@ -89,7 +89,7 @@ namespace SdkDemo08.Tests
         }
 
         [Fact]
-        public void J7_upgrade_user_on_titan_writes_the_rpd_bit_reversed_at_256KiB()
+        public void upgrade_user_on_titan_writes_the_rpd_bit_reversed_at_256KiB()
         {
             var image = Driver.Pattern(256 * 1024);
             Driver.Run(Driver.Shipped, d =>
@@ -103,7 +103,7 @@ namespace SdkDemo08.Tests
         }
 
         [Fact]
-        public void J7_a_camera_still_on_its_factory_image_fails_the_check_after_bounded_retries()
+        public void a_camera_still_on_its_factory_image_fails_the_check_after_bounded_retries()
         {
             foreach (var (camera, files, tries) in new[]
             {
@@ -121,7 +121,7 @@ namespace SdkDemo08.Tests
         }
 
         [Fact]
-        public void J7_a_t35_that_refuses_remote_upgrade_is_left_alone()
+        public void a_t35_that_refuses_remote_upgrade_is_left_alone()
         {
             var image = Driver.TempFile(".BIN", Driver.Pattern(100));
             Driver.Run(Driver.Cameras("T35", "0 204 4\n0 206 0x02\n"), d =>
@@ -135,7 +135,7 @@ namespace SdkDemo08.Tests
         }
 
         [Fact]
-        public void J8_upgrade_factory_writes_titan_and_eris_images_at_0()
+        public void upgrade_factory_writes_titan_and_eris_images_at_0()
         {
             var titan = Driver.Pattern(256 * 1024);
             Driver.Run(Driver.Cameras("TITAN", TitanFactory), d =>
@@ -159,7 +159,7 @@ namespace SdkDemo08.Tests
         }
 
         [Fact]
-        public void J8_upgrade_factory_refuses_a_t35()
+        public void upgrade_factory_refuses_a_t35()
         {
             Driver.Run(Driver.Shipped, d =>
             {
@@ -172,7 +172,7 @@ namespace SdkDemo08.Tests
         }
 
         [Fact]
-        public void J9_upgrade_max10_writes_the_rpd_bit_reversed_into_words_8192_to_44031()
+        public void upgrade_max10_writes_the_rpd_bit_reversed_into_words_8192_to_44031()
         {
             var image = Driver.Pattern(143360);
             Driver.Run(Driver.Shipped, d =>
@@ -193,7 +193,7 @@ namespace SdkDemo08.Tests
         }
 
         [Fact]
-        public void J9_upgrade_max10_stops_without_the_remote_update_module()
+        public void upgrade_max10_stops_without_the_remote_update_module()
         {
             Driver.Run(Driver.Shipped, d =>
             {
@@ -205,7 +205,7 @@ namespace SdkDemo08.Tests
         }
 
         [Fact]
-        public void J10_jumps_to_the_user_or_factory_image_and_logs_the_version()
+        public void jumps_to_the_user_or_factory_image_and_logs_the_version()
         {
             Driver.Run(Driver.Shipped, d =>
             {
@@ -220,7 +220,7 @@ namespace SdkDemo08.Tests
         }
 
         [Fact]
-        public void J10_a_t35_jumps_through_its_own_parameter()
+        public void a_t35_jumps_through_its_own_parameter()
         {
             Driver.Run(Driver.Shipped, d =>
             {
@@ -234,7 +234,7 @@ namespace SdkDemo08.Tests
         }
 
         [Fact]
-        public void J11_read_fpga_state_logs_t35_registers_or_the_temperature()
+        public void read_fpga_state_logs_t35_registers_or_the_temperature()
         {
             Driver.Run(Driver.Cameras("T35", "0 204 4\n0 52 0xC1\n0 53 0x0A\n"), d =>
             {
@@ -253,7 +253,7 @@ namespace SdkDemo08.Tests
         }
 
         [Fact]
-        public void J12_clear_information_empties_the_log()
+        public void clear_information_empties_the_log()
         {
             Driver.Run(Driver.Shipped, d =>
             {
@@ -267,7 +267,7 @@ namespace SdkDemo08.Tests
         }
 
         [Fact]
-        public void J13_show_debug_windows_shows_and_hides_the_four_debug_tabs()
+        public void show_debug_windows_shows_and_hides_the_four_debug_tabs()
         {
             Driver.Run(Driver.Shipped, d =>
             {

@@ -6,7 +6,7 @@ namespace SdkDemo08.Tests
     public class RemoteUpdateTests
     {
         [Fact]
-        public void J27_remote_update_buttons_drive_registers_129_to_139()
+        public void remote_update_buttons_drive_registers_129_to_139()
         {
             Driver.Run(Driver.Shipped, d =>
             {
@@ -30,7 +30,7 @@ namespace SdkDemo08.Tests
         }
 
         [Fact]
-        public void J28_crc_logs_the_crc16_of_three_words()
+        public void crc_logs_the_crc16_of_three_words()
         {
             Driver.Run(Driver.Shipped, d =>
             {

@@ -7,7 +7,7 @@ namespace SdkDemo08.Tests
     public class StartTests
     {
         [Fact]
-        public void J1_window_opens_with_its_icon_and_only_the_update_tab()
+        public void window_opens_with_its_icon_and_only_the_update_tab()
         {
             Driver.Run(Driver.Shipped, d =>
             {
@@ -18,7 +18,7 @@ namespace SdkDemo08.Tests
         }
 
         [Fact]
-        public void J2_scan_lists_every_camera_id()
+        public void scan_lists_every_camera_id()
         {
             Driver.Run(Driver.Shipped, d =>
             {
@@ -30,7 +30,7 @@ namespace SdkDemo08.Tests
         }
     
         [Fact]
-        public void J3_choosing_an_id_connects_and_reads_board_type_and_sid()
+        public void choosing_an_id_connects_and_reads_board_type_and_sid()
         {
             Driver.Run(Driver.Shipped, d =>
             {
@@ -44,7 +44,7 @@ namespace SdkDemo08.Tests
         }
 
         [Fact]
-        public void J3_an_altera_board_with_another_sid_is_not_upgradable()
+        public void an_altera_board_with_another_sid_is_not_upgradable()
         {
             Driver.Run(Driver.Cameras("OLD-1", "0 204 1\n0 206 0x10\n"), d =>
             {
@@ -54,7 +54,7 @@ namespace SdkDemo08.Tests
         }
 
         [Fact]
-        public void J4_disconnect_closes_the_camera()
+        public void disconnect_closes_the_camera()
         {
             Driver.Run(Driver.Shipped, d =>
             {
@@ -67,7 +67,7 @@ namespace SdkDemo08.Tests
         }
 
         [Fact]
-        public void J4_disconnect_without_a_camera_says_so()
+        public void disconnect_without_a_camera_says_so()
         {
             Driver.Run(Driver.Shipped, d =>
             {
