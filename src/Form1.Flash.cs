@@ -16,7 +16,7 @@ public partial class Form1 : Form
         ASCOM.QHYCCD.libqhyccd.C_QHYCCDVendRequestWrite(camhandle, 0xE2, addresslow,addresshigh, 64, xdata);
     }
 
-    private void button67_Click(object? sender, EventArgs e)
+    private void button67_Click(object sender, EventArgs e)
     {
         setT35Flash_WP(false);
         SetAsmi_Flashcs(1);
@@ -80,7 +80,7 @@ public partial class Form1 : Form
         AsmiWren(0);
     }
 
-    private void button68_Click(object? sender, EventArgs e)
+    private void button68_Click(object sender, EventArgs e)
     {
         var address = Convert.ToUInt32(textBoxFlashSectorErase.Text, 16);
         if (board_tp == 4)
@@ -100,7 +100,7 @@ public partial class Form1 : Form
         return (char)val1;
     }
 
-    private void button69_Click(object? sender, EventArgs e)
+    private void button69_Click(object sender, EventArgs e)
     {
         var xdata = new byte[64];
         var readdata = new byte[64];
@@ -126,7 +126,7 @@ public partial class Form1 : Form
         }
     }
 
-    private void button70_Click(object? sender, EventArgs e)
+    private void button70_Click(object sender, EventArgs e)
     {
         var xdata = new byte[64];
         var readdata = new byte[33554432];
@@ -156,7 +156,7 @@ public partial class Form1 : Form
         }
     }
 
-    private void button71_Click(object? sender, EventArgs e)
+    private void button71_Click(object sender, EventArgs e)
     {
         richTextBox1.Clear();
         // The read-SID line is pulsed high then low before register 0xCE is read.
@@ -333,7 +333,7 @@ public partial class Form1 : Form
         }
     }
 
-    private void button72_Click(object? sender, EventArgs e)
+    private void button72_Click(object sender, EventArgs e)
     {
         var xdata = new byte[64];
         var readdata = new byte[262144];
@@ -419,7 +419,7 @@ public partial class Form1 : Form
         }
     }
 
-    private void checkBoxWriteProtect_CheckedChanged(object? sender, EventArgs e)
+    private void checkBoxWriteProtect_CheckedChanged(object sender, EventArgs e)
     {
         if (checkBoxWriteProtect.Checked == true)
         {
