@@ -689,8 +689,8 @@ namespace SdkDemo08
             byte[] r_data = new byte[64];
 
             // The address text is parsed as hex, so empty or non-hex input throws FormatException.
-            uint addrest_bg = Convert.ToUInt32(textBoxFlashReadSingleByte.Text, 16);
-            this.readEPCS_VendE1(addrest_bg, r_data);
+            uint address_bg = Convert.ToUInt32(textBoxFlashReadSingleByte.Text, 16);
+            this.readEPCS_VendE1(address_bg, r_data);
             for (int i = 0; i < 64; i++)
             {
                 // There is no zero padding and no separator, so 0x05 is written as "5". The file
